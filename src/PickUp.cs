@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class PickUp : MonoBehaviour
+{
+    void Update()
+    {
+        transform.Rotate(0, 5, 0);
+    }
+}
