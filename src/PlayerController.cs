@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace FennoTor.ZigZag
+{
+    public class PlayerController : MonoBehaviour
+    {
+    }
+}
