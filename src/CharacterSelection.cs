@@ -52,7 +52,7 @@ public class CharacterSelection : MonoBehaviour
         }
 
         //default character is bought
-        if (!characterBoughtIndex.Contains(PlayerPrefs.GetInt("Character Bought Index_1")))
+        if (!characterBoughtIndex.Contains(PlayerPrefs.GetInt("Character Bought Index_0")))
         {
             characterBoughtIndex.Add(0);
         }

@@ -58,7 +58,7 @@ public class FadeManager : MonoBehaviour
 
     public void FadeOut()
     {
-        fadeTimer = 0;
+        if (isFading) fadeTimer = 0;
         isFading = false;
         fadeImage.enabled = true;
         fadeImage.color = Color.Lerp(fadeImage.color, Color.black, fadeTimer);
