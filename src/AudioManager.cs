@@ -52,7 +52,12 @@ public class AudioManager : MonoBehaviour
     {
         if (playerT == null)
         {
-            return;
+            if (FindObjectOfType<PlayerController>() == null)
+            {
+                return;
+            }
+            playerT = FindObjectOfType<PlayerController>().transform;
+            audioListener = FindObjectOfType<AudioListener>().transform;
         }
 
         audioListener.position = playerT.position;

@@ -186,7 +186,7 @@ namespace UnityEngine
     public static class Application { public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer; }
     public class HideInInspector : Attribute { }
 
-    public enum TouchPhase { Began, Moved }
+    public enum TouchPhase { Moved }
     public struct Touch { public TouchPhase phase; }
 
     public static class Input

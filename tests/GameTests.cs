@@ -41,19 +41,15 @@ public class GameTests
     }
 
     [Fact]
-    public void BrowsingShowsTheNextCharacterWithItsCost()
+    public void BrowsingShowsTheNextCharacterWithItsCostAndWrapsAtBothEnds()
     {
+        Restart(Enumerable.Range(0, 12).Select(i => i == 0 ? "Chick" : "C" + i).ToArray());
         store.RightButton();
         Program.Play(1);
         Assert.Equal(new[] { "Buttons 1" }, AudioSource.played);
-        Assert.Equal(new[] { false, true, false, false }, store.characterList.Select(c => c.activeSelf));
-        AssertShows("Pig", "50", false);
-    }
-
-    [Fact]
-    public void BrowsingWrapsAtBothEndsAndCostsFiveHundredFromIndexTen()
-    {
-        Restart(Enumerable.Range(0, 12).Select(i => i == 0 ? "Chick" : "C" + i).ToArray());
+        Assert.Equal(Enumerable.Range(0, 12).Select(i => i == 1), store.characterList.Select(c => c.activeSelf));
+        AssertShows("C1", "50", false);
+        store.LeftButton();
         store.LeftButton();
         Program.Play(1);
         AssertShows("C11", "500", false);
@@ -150,16 +146,15 @@ public class GameTests
     public void OneAudioManagerIsKeptAndTheListenerFollowsThePlayer()
     {
         var first = AudioManager.instance;
-        var player = Object.FindObjectOfType<PlayerController>().transform;
-        player.position = new Vector3(4, 0, 2);
-        Program.Play(1);
-        Assert.Equal(player.position, Object.FindObjectOfType<AudioListener>().transform.position);
-
         SceneManager.LoadScene("playScene");
         var second = new GameObject("AudioManager").AddComponent<AudioManager>();
+        var listener = new GameObject("Main Camera").AddComponent<AudioListener>().transform;
+        var player = new GameObject("Player").AddComponent<PlayerController>().transform;
+        player.position = new Vector3(4, 0, 2);
         Program.Play(1);
         Assert.True(first != null && second == null);
         Assert.Same(first, AudioManager.instance);
+        Assert.Equal(player.position, listener.position);
     }
 
     [Fact]
